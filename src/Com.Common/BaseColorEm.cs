@@ -1,0 +1,9 @@
+namespace Com.Common
+{
+    public enum BaseColorType
+    {
+        R = 0,
+        G = 1,
+        B = 2
+    }
+}

@@ -1,0 +1,7 @@
+namespace Com.Common
+{
+    public interface IEventHandler<TEvent> where TEvent : IEvent
+    {
+        void Handle(TEvent evt);
+    }
+}

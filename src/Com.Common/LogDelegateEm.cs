@@ -1,0 +1,4 @@
+namespace Com.Common
+{
+    public delegate void LogDelegate(string type, string msg);
+}

@@ -75,6 +75,10 @@ namespace Com.Common
                 {
                     testconfigFilePath = AppConfigHelper.GetValueByKey("autoafctestconfig");
                 }
+                else if (runModel == "开发")
+                {
+                    testconfigFilePath = AppConfigHelper.GetValueByKey("autoafcdevconfig");
+                }
                 else
                 {
                     testconfigFilePath = AppConfigHelper.GetValueByKey("autoafcconfig");

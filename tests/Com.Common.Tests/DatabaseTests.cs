@@ -64,8 +64,8 @@ namespace Com.Common.Tests
             db.ExecuteNonQuery("drop procedure if exists PersonNames");
             db.ExecuteNonQuery("create procedure PersonNames() select Name from Person");
 
-            Assert.True(db.ExecuteProcTrans("AddPerson"));
-            Assert.False(db.ExecuteProcNonQuery("AddPerson"));
+            Assert.True(db.ExecuteProcNonQuery("AddPerson"));
+            Assert.False(db.ExecuteProcTrans("AddPerson"));
             Assert.Equal("Pro", db.ExecuteProcedure("PersonNames").Tables[0].Rows[0]["Name"]);
         }
 

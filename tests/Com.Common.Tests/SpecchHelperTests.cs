@@ -7,22 +7,23 @@ namespace Com.Common.Tests
 {
     public class SpecchHelperTests
     {
-        private static string Speak(Action queue, int count)
+        /// <summary>
+        /// Queues texts and gives what the speech stand-in wrote to the console once it has spoken the last one.
+        /// </summary>
+        private static string SpeakUntil(string last, Action queue)
         {
             var spoken = new StringWriter();
+            var synced = TextWriter.Synchronized(spoken);
             var console = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(spoken));
-            var done = new CountdownEvent(count);
-            EventHandler<System.Speech.Synthesis.SpeakCompletedEventArgs> completed = (s, e) => done.Signal();
-            SpecchHelper.Specch.SpeakCompleted += completed;
+            Console.SetOut(synced);
             try
             {
+                Assert.NotNull(SpecchHelper.Specch);
                 queue();
-                done.Wait(1000);
+                SpinWait.SpinUntil(() => { lock (synced) { return spoken.ToString().Contains(last); } }, 5000);
             }
             finally
             {
-                SpecchHelper.Specch.SpeakCompleted -= completed;
                 Console.SetOut(console);
             }
             return spoken.ToString();
@@ -31,11 +32,11 @@ namespace Com.Common.Tests
         [Fact]
         public void TextsAreSpokenOneAtATimeInOrder()
         {
-            var spoken = Speak(() =>
+            var spoken = SpeakUntil("second", () =>
             {
                 SpecchHelper.AddVoiceText("first");
                 SpecchHelper.AddVoiceText("second");
-            }, 2);
+            });
 
             Assert.Equal("first" + Environment.NewLine + "second" + Environment.NewLine, spoken);
         }
@@ -43,15 +44,17 @@ namespace Com.Common.Tests
         [Fact]
         public void ClearDropsTextsNotYetSpoken()
         {
-            var spoken = Speak(() =>
+            var spoken = SpeakUntil("last", () =>
             {
                 SpecchHelper.AddVoiceText("one");
                 SpecchHelper.AddVoiceText("two");
                 SpecchHelper.AddVoiceText("three");
                 SpecchHelper.ClearVoiceText();
-            }, 3);
+                SpecchHelper.AddVoiceText("last");
+            });
 
             Assert.DoesNotContain("three", spoken);
+            Assert.EndsWith("last" + Environment.NewLine, spoken);
         }
     }
 }

@@ -8,7 +8,7 @@ sudo=""
 [ "$(id -u)" = 0 ] || sudo=sudo
 
 missing=()
-for p in mono-complete xvfb libgdiplus mariadb-server cups printer-driver-cups-pdf; do
+for p in mono-complete xvfb xauth libgdiplus mariadb-server cups printer-driver-cups-pdf; do
     dpkg -s "$p" >/dev/null 2>&1 || missing+=("$p")
 done
 if [ ${#missing[@]} -gt 0 ]; then
@@ -36,16 +36,8 @@ if ! lpstat -p PDF >/dev/null 2>&1; then
 fi
 $sudo lpadmin -d PDF
 
-# Xvfb for Windows Forms
-if [ -z "${DISPLAY:-}" ]; then
-    export DISPLAY=:99
-    if [ ! -e /tmp/.X11-unix/X99 ]; then
-        Xvfb :99 -screen 0 1024x768x24 >/dev/null 2>&1 &
-        sleep 2
-    fi
-fi
-
 # EventBus.MapEventToHandler builds its path with '\\'
 export MONO_IOMAP=all
 
-dotnet test Com.Common.sln
+# Xvfb for Windows Forms, on a free display (xvfb-run -a waits until it is up)
+xvfb-run -a -s "-screen 0 1024x768x24" dotnet test Com.Common.sln

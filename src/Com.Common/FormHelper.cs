@@ -62,15 +62,16 @@ namespace Com.Common
                 {
                     form.From.Close();
                 }
+                formlist.Remove(form);
             }
         }
 
         private static void Form_FormClosed(object sender, FormClosedEventArgs e)
         {
             var form = sender as Form;
-            if (formlist.Where(x => x.Title.Equals(form.Text)).Any())
+            if (formlist.Where(x => x.From == form).Any())
             {
-                var frm = formlist.FirstOrDefault(x => x.Title.Equals(form.Text));
+                var frm = formlist.FirstOrDefault(x => x.From == form);
                 formlist.Remove(frm);
             }
         }

@@ -11,7 +11,7 @@ namespace Com.Common
         /// <summary>
         /// 语音队列
         /// </summary>
-        private static Queue<string> textQueue = null;
+        private static Queue<string> textQueue = new Queue<string>();
 
         private static SpeechSynthesizer speech = null;
 
@@ -27,7 +27,6 @@ namespace Com.Common
                 {
                     speech = new SpeechSynthesizer();
                     speech.SpeakCompleted += Speech_SpeakCompleted;
-                    textQueue = new Queue<string>();
 
                     Task task = new Task(speck);
                     task.Start();

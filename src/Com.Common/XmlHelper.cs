@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -78,12 +79,12 @@ namespace Com.Common
         {
 
             var xDocument = XDocument.Load(fileName);
-            var xElement = xDocument.Descendants(tableName).Where(x => x.Element("ID").Value.Equals(ID)).FirstOrDefault();
+            var xElement = xDocument.Descendants(tableName).Where(x => (string)x.Element("ID") == ID).FirstOrDefault();
             if (xElement != null)
             {
                 foreach (string key in keyValues.Keys)
                 {
-                    xElement.Element(key).Value = keyValues[key];
+                    xElement.SetElementValue(key, keyValues[key]);
                 }
                 xDocument.Save(fileName);
             }
@@ -161,13 +162,13 @@ namespace Com.Common
 
                     if (element.Element(property.Name) != null)
                     {
-                        property.SetValue(t, Convert.ChangeType(element.Element(property.Name).Value, property.PropertyType));
+                        property.SetValue(t, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromString(element.Element(property.Name).Value));
                     }
 
                 }
                 else if (property.GetCustomAttributes(typeof(XmlObjFiledAttribute), true).Any())
                 {
-                    var ele = document.Descendants(property.PropertyType.Name).FirstOrDefault();
+                    var ele = element.Descendants(property.PropertyType.Name).FirstOrDefault() ?? document.Descendants(property.PropertyType.Name).FirstOrDefault();
                     if (ele != null)
                     {
                         object obj = GetObject(Activator.CreateInstance(property.PropertyType), ele);
@@ -223,7 +224,7 @@ namespace Com.Common
 
                     if (element.Element(property.Name) != null)
                     {
-                        property.SetValue(t, Convert.ChangeType(element.Element(property.Name).Value, property.PropertyType));
+                        property.SetValue(t, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromString(element.Element(property.Name).Value));
                     }
 
                 }
@@ -277,7 +278,7 @@ namespace Com.Common
             {
                 foreach (string proName in proNames)
                 {
-                    var value = entity.GetType().GetProperty(proName).GetValue(entity, null).ToString();
+                    var value = Convert.ToString(entity.GetType().GetProperty(proName).GetValue(entity, null));
                     dict.Add(proName, value);
 
                 }
@@ -287,7 +288,7 @@ namespace Com.Common
             {
                 foreach (var pro in entity.GetType().GetProperties().Where(x => x.PropertyType.Equals(typeof(int)) || x.PropertyType.Equals(typeof(string)) || x.PropertyType.Equals(typeof(Guid))))
                 {
-                    dict.Add(pro.Name, pro.GetValue(entity, null).ToString());
+                    dict.Add(pro.Name, Convert.ToString(pro.GetValue(entity, null)));
                 }
             }
             return dict;

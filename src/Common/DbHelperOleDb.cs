@@ -177,7 +177,7 @@ namespace Com.Common
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodBase.GetCurrentMethod().DeclaringType.ToString(), sql, ex.Message), "error");
-
+                throw;
             }
            
             return rdr;
@@ -246,6 +246,7 @@ namespace Com.Common
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodBase.GetCurrentMethod().DeclaringType.ToString(), sql, ex.Message), "error");
+                throw;
             }
             return result;
         }
@@ -288,8 +289,9 @@ namespace Com.Common
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.Write(string.Format("执行【{0}】操作异常，原因：{1}", sql,  ex.Message), "error");
+                throw;
             }
-            return (T)Convert.ChangeType(result, typeof(T));
+            return result == DBNull.Value ? default(T) : (T)Convert.ChangeType(result, typeof(T));
         }
 
 
@@ -605,6 +607,7 @@ namespace Com.Common
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodBase.GetCurrentMethod().DeclaringType.Name, cmdText, ex.Message), "error");
+                throw;
             }
             return dataSet;
         }
@@ -645,7 +648,7 @@ namespace Com.Common
                                     }
                                     else
                                     {
-                                        property.SetValue(entity, Convert.ChangeType(val, property.PropertyType), null);
+                                        property.SetValue(entity, Convert.ChangeType(val, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType), null);
                                     }
                                 }
                                 else
@@ -658,8 +661,9 @@ namespace Com.Common
                             }
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        System.Diagnostics.Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodBase.GetCurrentMethod().DeclaringType.ToString(), reader.GetName(i), ex.Message), "error");
                     }
                 }
 

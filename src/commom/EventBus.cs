@@ -12,7 +12,7 @@ namespace Com.Common
     /// </summary>
     public class EventBus
     {
-        private static EventBus eventBus;//定义总线对象
+        private static EventBus eventBus = new EventBus();//定义总线对象
 
         private Dictionary<Type, List<object>> eventHandlers; //定义事件与事件处理程序字典的键值对集合
 
@@ -71,25 +71,28 @@ namespace Com.Common
                         continue;
                     }
                     object eventHandler = Activator.CreateInstance(t);
-                    if (eventHandlers.ContainsKey(interFaceType))
+                    lock (sync)
                     {
-                        List<object> evenHandlers = eventHandlers[interFaceType];
-                        if (evenHandlers == null)
+                        if (eventHandlers.ContainsKey(interFaceType))
                         {
-                            evenHandlers = new List<object>();
-                            evenHandlers.Add(eventHandler);
+                            List<object> evenHandlers = eventHandlers[interFaceType];
+                            if (evenHandlers == null)
+                            {
+                                evenHandlers = new List<object>();
+                                evenHandlers.Add(eventHandler);
+                            }
+                            else
+                            {
+                                if (!evenHandlers.Exists(x => eventHandlerEquals(x, eventHandler)))
+                                {
+                                    evenHandlers.Add(eventHandler);
+                                }
+                            }
                         }
                         else
                         {
-                            if (!evenHandlers.Exists(x => eventHandlerEquals(x, eventHandler)))
-                            {
-                                evenHandlers.Add(eventHandler);
-                            }
+                            eventHandlers.Add(interFaceType, new List<object> { eventHandler });
                         }
-                    }
-                    else
-                    {
-                        eventHandlers.Add(interFaceType, new List<object> { eventHandler });
                     }
                 }
             }
@@ -148,14 +151,18 @@ namespace Com.Common
                 throw new ArgumentNullException("evnt");
             }
 
-            Type eventType = evnt.GetType();
+            Type eventType = typeof(TEvent);
 
-            if (!eventHandlers.Keys.Contains(eventType))
+            List<object> handlers;
+            lock (sync)
             {
-                return;
-            }
+                if (!eventHandlers.Keys.Contains(eventType))
+                {
+                    return;
+                }
 
-            List<object> handlers = eventHandlers[eventType];
+                handlers = eventHandlers[eventType].ToList();
+            }
 
             if (eventHandlers.ContainsKey(eventType) && handlers != null && handlers.Count > 0)
             {

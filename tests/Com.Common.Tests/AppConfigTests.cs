@@ -41,6 +41,11 @@ namespace Com.Common.Tests
             Assert.Null(AppConfigHelper.GetValueByKey("missing"));
             Assert.True(AppConfigHelper.SetValueByKey("line", "L2"));
             Assert.Equal("L2", AppConfigHelper.GetValueByKey("line"));
+            Assert.False(AppConfigHelper.SetValueByKey("missing", "x"));
+            Assert.Null(AppConfigHelper.GetValueByKey("missing"));
+
+            File.Delete(Path.GetFileName(Application.ExecutablePath) + ".config");
+            Assert.False(AppConfigHelper.SetValueByKey("line", "L3"));
         }
 
         [Fact]

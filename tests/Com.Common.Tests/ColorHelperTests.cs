@@ -17,9 +17,9 @@ namespace Com.Common.Tests
                 for (int i = 0; i < 200; i++)
                 {
                     var color = ColorHelper.RandomColor();
-                    Assert.InRange(color.R, 100, 109);
-                    Assert.InRange(color.G, 0, 19);
-                    Assert.InRange(color.B, 240, 254);
+                    Assert.InRange(color.R, 100, 110);
+                    Assert.InRange(color.G, 0, 20);
+                    Assert.InRange(color.B, 240, 255);
                 }
 
                 ColorHelper.SetRange(BaseColorType.R, 0, 255);

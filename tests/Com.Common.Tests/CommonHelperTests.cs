@@ -61,16 +61,24 @@ namespace Com.Common.Tests
             Assert.Equal(new[] { "Tag", "Value", "At" }, back.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal("t", back.Rows[0]["Tag"]);
             Assert.Equal("5", back.Rows[0]["Value"]);
+
+            var shifts = CommonHelper.ListToTable(new List<Shift> { new Shift { Size = 3 } });
+            Assert.Equal(new object[] { DBNull.Value, "3", DBNull.Value }, shifts.Rows[0].ItemArray);
+            shifts.Columns.Remove("Size");
+            shifts.Columns.Add("Size", typeof(long));
+            shifts.Rows[0]["Size"] = 4L;
+            Assert.Equal(4, CommonHelper.TableToList<Shift>(shifts).Single().Size);
         }
 
         [Fact]
         public void JsonRowsBecomeATable()
         {
-            var table = CommonHelper.JsonToDataTable("{\"rows\":[{\"Tag\":\"a，b\",\"Value\":1},{\"Tag\":null,\"Value\":2}]}");
+            var table = CommonHelper.JsonToDataTable("{\"rows\":[{\"Tag\":\"a，b\",\"Value\":1},{\"Tag\":null,\"Value\":2},{\"Tag\":\"#1*2\",\"Value\":3}]}");
 
             Assert.Equal(new[] { "Tag", "Value" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(new object[] { "a,b", "1" }, table.Rows[0].ItemArray);
             Assert.Equal(new object[] { "", "2" }, table.Rows[1].ItemArray);
+            Assert.Equal(new object[] { "#1*2", "3" }, table.Rows[2].ItemArray);
         }
 
         [Fact]
@@ -105,7 +113,7 @@ namespace Com.Common.Tests
         public void RequestParamHoldsMarkedPropertiesThatHoldValues()
         {
             Assert.Equal("?Code=B1", CommonHelper.GetRequestParam(new Batch { Code = "B1", Count = 3 }));
-            Assert.Equal("?Code=B1&Line=L 2", CommonHelper.GetRequestParam(new Batch { Code = "B1", Line = "L 2" }));
+            Assert.Equal("?Code=B1&Line=L%202", CommonHelper.GetRequestParam(new Batch { Code = "B1", Line = "L 2" }));
             Assert.Equal("", CommonHelper.GetRequestParam(new Batch()));
             Assert.Equal("", CommonHelper.GetRequestParam<Batch>(null));
         }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.Linq;
+using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace Com.Common.Tests
@@ -42,6 +44,70 @@ namespace Com.Common.Tests
             Assert.Equal(1L, db.ExecuteScalar(Count));
             Assert.True(db.Delete<Person>());
             Assert.Equal(0, db.ExecuteScalar<int>(Count));
+        }
+
+        [Fact]
+        public void QueryErrorsReachTheCallerAndFreeTheirConnection()
+        {
+            // "One" and "MdOne" have a pool of one connection
+            var one = SqlHelper.Create("One");
+            Assert.Throws<MySqlException>(() => one.GetList<Person>("select Nope from Person").ToList());
+            Assert.Throws<MySqlException>(() => one.CommonQuery<PersonFilter>("select Nope from Person"));
+            Assert.Throws<MySqlException>(() => one.ExecuteScalar("select Nope from Person"));
+            Assert.Throws<MySqlException>(() => one.ExecuteScalar<int>("select Nope from Person"));
+            Assert.Equal(0, one.ExecuteScalar<int>("select max(Name) from Person"));
+            Assert.Equal(3, one.GetList<Shift>("select 3 as Size").Single().Size);
+
+            var md = SqlMdHelper.Create("MdOne");
+            Assert.Throws<MySqlException>(() => md.GetList<Person>("select Nope from Person").ToList());
+            Assert.Throws<MySqlException>(() => md.CommonQuery<PersonFilter>("select Nope from Person"));
+            Assert.Throws<MySqlException>(() => md.ExecuteScalar("select Nope from Person"));
+            Assert.Throws<MySqlException>(() => md.ExecuteScalar<int>("select Nope from Person"));
+            Assert.Equal(0, md.ExecuteScalar<int>("select max(Name) from Person"));
+            Assert.Equal(3, md.GetList<Shift>("select 3 as Size").Single().Size);
+
+            using (var kit = new SqlToolkit(""))
+            {
+                Assert.Throws<MySqlException>(() => kit.GetList<Person>("select Nope from Person").ToList());
+                Assert.Throws<MySqlException>(() => kit.CommonQuery<PersonFilter>("select Nope from Person"));
+                Assert.Throws<MySqlException>(() => kit.ExecuteScalar("select Nope from Person"));
+                Assert.Throws<MySqlException>(() => kit.ExecuteScalar<int>("select Nope from Person"));
+                Assert.Equal(0, kit.ExecuteScalar<int>("select max(Name) from Person"));
+                Assert.Equal(3, kit.GetList<Shift>("select 3 as Size").Single().Size);
+            }
+        }
+
+        [Fact]
+        public void SqlSimpleHelperGivesErrorsAndKeepsNoParametersOfAFailedStatement()
+        {
+            var simple = new SqlSimpleHelper("");
+            simple.Open();
+            simple.BeginTransaction();
+            Assert.Throws<MySqlException>(() => simple.ExecuteNonQuery("insert into Nope (ID) values (@id)", new MySqlParameter("@id", "1")));
+            simple.RollBackTransaction();
+
+            Assert.Equal(0, simple.ExecuteScalar<int>("select count(*) from Person where ID = @id", new MySqlParameter("@id", "1")));
+            Assert.Throws<MySqlException>(() => simple.GetList<Person>("select Nope from Person").ToList());
+            Assert.Throws<MySqlException>(() => simple.CommonQuery<PersonFilter>("select Nope from Person"));
+            Assert.Throws<MySqlException>(() => simple.ExecuteScalar("select Nope from Person"));
+            Assert.Throws<MySqlException>(() => simple.ExecuteScalar<int>("select Nope from Person"));
+            Assert.Equal(0, simple.ExecuteScalar<int>("select max(Name) from Person"));
+            Assert.Equal(3, simple.GetList<Shift>("select 3 as Size").Single().Size);
+
+            var listener = new TraceListenerEx();
+            var logged = new List<string>();
+            listener.OnLog += (type, msg) => { lock (logged) { logged.Add(type + ":" + msg); } };
+            Trace.Listeners.Add(listener);
+            try
+            {
+                Assert.Null(simple.GetList<Shift>("select 'x' as Size").Single().Size);
+            }
+            finally
+            {
+                Trace.Listeners.Remove(listener);
+            }
+            Assert.Contains(logged, x => x.StartsWith("error:") && x.Contains("【Size】"));
+            simple.Close();
         }
 
         [Fact]

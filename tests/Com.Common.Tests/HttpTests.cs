@@ -95,6 +95,18 @@ namespace Com.Common.Tests
         }
 
         [Fact]
+        public void HttpRequestNamesWhyARequestFailed()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            HttpRequest.SetBaseUrl("http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port);
+            probe.Stop();
+
+            var error = Assert.Throws<Exception>(() => HttpRequest.Get<Item>("/result"));
+            Assert.Contains(new SocketException((int)SocketError.ConnectionRefused).Message, error.Message);
+        }
+
+        [Fact]
         public async Task RestFulClientSendsEachMethodSyncAndAsync()
         {
             var get = JsonConvert.DeserializeObject<ServiceResult>(new RestFulClient(url + "/echo").HttpRequest("?id=1"));

@@ -42,6 +42,21 @@ namespace Com.Common.Tests
         }
 
         [Fact]
+        public void TextsQueuedBeforeTheSpeakerStartsAreSpoken()
+        {
+            // a new domain, where nothing has used SpecchHelper yet
+            var domain = AppDomain.CreateDomain("speech", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.DoCallBack(QueueBeforeStart);
+        }
+
+        private static void QueueBeforeStart()
+        {
+            SpecchHelper.ClearVoiceText();
+            SpecchHelper.AddVoiceText("early");
+            Assert.Equal("early" + Environment.NewLine, SpeakUntil("early", () => { }));
+        }
+
+        [Fact]
         public void ClearDropsTextsNotYetSpoken()
         {
             var spoken = SpeakUntil("last", () =>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Xunit;
 
@@ -38,6 +39,18 @@ namespace Com.Common.Tests
         public int? Age { get; set; }
     }
 
+    public class Shift
+    {
+        [DbFiled]
+        public string ID { get; set; }
+
+        [DbFiled]
+        public int? Size { get; set; }
+
+        [DbFiled]
+        public DateTime? Start { get; set; }
+    }
+
     public class SqlFilterHelperTests
     {
         [Fact]
@@ -48,6 +61,23 @@ namespace Com.Common.Tests
             Assert.Equal("insert into Person(ID,Name) values ('1','O''Neil') ", SqlFilterHelper.GetAddSql(people[0]));
             Assert.Equal(new[] { "insert into Person(ID,Name) values ('1','O''Neil') ", "insert into Person(ID) values ('2') " },
                 SqlFilterHelper.GetAddSql(people));
+        }
+
+        [Fact]
+        public void NullableValuesAndDatesAreWrittenAsTheEntityHoldsThem()
+        {
+            var start = new DateTime(2026, 1, 2, 3, 4, 5);
+
+            Assert.Equal("insert into Shift(ID,Size,Start) values ('1','3','" + start + "') ", SqlFilterHelper.GetAddSql(new Shift { ID = "1", Size = 3, Start = start }));
+            Assert.Equal("update Shift set Size='3' where ID = '1' ", SqlFilterHelper.GetUpdateSql(new Shift { ID = "1", Size = 3 }, "1"));
+        }
+
+        [Fact]
+        public void SqlThatCannotBeMadeIsAnError()
+        {
+            Assert.ThrowsAny<Exception>(() => SqlFilterHelper.GetAddSql(new Shift()));
+            Assert.ThrowsAny<Exception>(() => SqlFilterHelper.GetUpdateSql(new Shift { ID = "1" }, "1"));
+            Assert.ThrowsAny<Exception>(() => SqlFilterHelper.GetAddSql<Shift, BatchView>());
         }
 
         [Fact]

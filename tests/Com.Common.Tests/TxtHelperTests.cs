@@ -27,6 +27,8 @@ namespace Com.Common.Tests
             Assert.Equal("col2", read.Columns[2].ColumnName);
 
             Assert.Null(TxtHelper.TxtConvertTable(file + ".missing"));
+            File.AppendAllText(file, "a|b|c|d" + Environment.NewLine);
+            Assert.Null(TxtHelper.TxtConvertTable(file, '|'));
         }
     }
 }

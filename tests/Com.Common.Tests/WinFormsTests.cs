@@ -41,6 +41,27 @@ namespace Com.Common.Tests
         }
 
         [Fact]
+        public void FormsThatAreRenamedOrKeptOpenAreStillLetGo()
+        {
+            var renamed = new Form();
+            FormHelper.ShowForm(renamed, "renamed");
+            renamed.Text = "other";
+            renamed.Close();
+            using (var again = new Form())
+            {
+                Assert.Same(again, FormHelper.ShowForm(again, "renamed"));
+                again.Text = "other";
+                var kept = new Form();
+                kept.FormClosing += (s, e) => e.Cancel = true;
+                FormHelper.ShowForm(kept, "kept");
+
+                FormHelper.ColseForm();
+                Assert.False(kept.IsDisposed);
+                Assert.True(again.IsDisposed);
+            }
+        }
+
+        [Fact]
         public void InvokeRunsOnTheControlsThread()
         {
             Form form = null;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -15,6 +16,12 @@ namespace Com.Common.Tests
 
         [XmlFiled]
         public int Port { get; set; }
+
+        [XmlFiled]
+        public Guid Key { get; set; }
+
+        [XmlFiled]
+        public int? Slot { get; set; }
 
         [XmlObjFiled]
         public Line Line { get; set; }
@@ -46,16 +53,24 @@ namespace Com.Common.Tests
         public void EntitiesAreSavedUpdatedByIdAndReadBack()
         {
             var file = TempFile("stations.xml");
-            var stations = new List<Station> { new Station { ID = "1", Name = "A", Port = 80 }, new Station { ID = "2", Name = "B", Port = 81 } };
+            var key = Guid.NewGuid();
+            var stations = new List<Station> { new Station { ID = "1", Name = "A", Port = 80, Key = key }, new Station { ID = "2", Port = 81 } };
 
             XmlHelper.CreateXml(file, "Stations", "Station", stations);
             XmlHelper.UpdateXml(file, "Station", new Station { Name = "B2", Port = 90 }, "2", "Name");
             var read = XmlHelper.GetXmlInfos<Station>(file);
 
             Assert.Equal(new[] { "1:A:80", "2:B2:81" }, read.Select(x => x.ID + ":" + x.Name + ":" + x.Port));
+            Assert.Equal(key, read[0].Key);
+
+            XmlHelper.UpdateXml(file, "Station", new Station(), "2", "Name");
+            Assert.Equal("", XmlHelper.GetXmlInfos<Station>(file)[1].Name);
 
             XmlHelper.CreateXml(file, "Stations", "Station", stations, "ID", "Name");
             Assert.Equal(0, XmlHelper.GetXmlInfos<Station>(file)[0].Port);
+
+            XmlHelper.CreateXml(file, "Stations", "Station", new List<Station> { new Station { ID = "3", Slot = 4 }, new Station { ID = "4" } }, "ID", "Slot");
+            Assert.Equal(new int?[] { 4, null }, XmlHelper.GetXmlInfos<Station>(file).Select(x => x.Slot));
         }
 
         [Fact]
@@ -69,6 +84,9 @@ namespace Com.Common.Tests
 
             Assert.Equal("L1", station.Line.Code);
             Assert.Equal(new[] { "t1", "t2" }, station.Sensors.Select(x => x.Tag));
+
+            File.WriteAllText(file, "<Stations><Station><ID>1</ID><Line><Code>L1</Code></Line></Station><Station><ID>2</ID><Line><Code>L2</Code></Line></Station></Stations>");
+            Assert.Equal(new[] { "L1", "L2" }, XmlHelper.GetXmlInfos<Station>(file).Select(x => x.Line.Code));
         }
 
         [Fact]

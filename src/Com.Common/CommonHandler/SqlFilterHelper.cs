@@ -107,12 +107,12 @@ namespace Com.Common
                         if (prop.PropertyType == typeof(DateTime?) || prop.PropertyType == typeof(DateTime))
                         {
                             strFields.AppendFormat("{0},", prop.Name);
-                            strValues.AppendFormat("'{0}',", DateTime.Now.ToString());
+                            strValues.AppendFormat("'{0}',", Convert.ToDateTime(value).ToString());
                         }
                         else
                         {
                             strFields.AppendFormat("{0},", prop.Name);
-                            strValues.AppendFormat("'{0}',", EscapeValue(Convert.ChangeType(value, prop.PropertyType)));
+                            strValues.AppendFormat("'{0}',", EscapeValue(Convert.ChangeType(value, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType)));
                         }
                     }
                 }
@@ -121,6 +121,7 @@ namespace Com.Common
             catch(Exception ex)
             {
                 Trace.Write(string.Format("执行{0}方法异常，原因：{1}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), ex.Message), "error");
+                throw;
             }
             return strBuilder.ToString();
         }
@@ -159,6 +160,7 @@ namespace Com.Common
             catch (Exception ex)
             {
                 Trace.Write(string.Format("执行{0}方法异常，原因：{1}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), ex.Message), "error");
+                throw;
             }
             return strBuilder.ToString();
         }
@@ -191,7 +193,7 @@ namespace Com.Common
                         }
                         else
                         {
-                            strFields.AppendFormat("{0}='{1}',", prop.Name, EscapeValue(Convert.ChangeType(value, prop.PropertyType)));
+                            strFields.AppendFormat("{0}='{1}',", prop.Name, EscapeValue(Convert.ChangeType(value, Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType)));
                         }
                     }
                 }
@@ -200,6 +202,7 @@ namespace Com.Common
             catch (Exception ex)
             {
                 Trace.Write(string.Format("执行{0}方法异常，原因：{1}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), ex.Message), "error");
+                throw;
             }
             return strBuilder.ToString();
         }

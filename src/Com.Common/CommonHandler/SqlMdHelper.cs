@@ -9,6 +9,7 @@ using System.Data.SqlClient;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace Com.Common
@@ -60,6 +61,7 @@ namespace Com.Common
             SetConnetinString(Type);
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static SqlMdHelper Create(string type = "")
         {
             SqlMdHelper _instance = null;
@@ -168,9 +170,10 @@ namespace Com.Common
         public IDataReader ExecuteReader(string sql, params IDataParameter[] ps)
         {
             IDataReader reader = null;
+            IDbConnection conn = null;
             try
             {
-                IDbConnection conn = this.CreateConnection();
+                conn = this.CreateConnection();
                 IDbCommand cmd = conn.CreateCommand();
                 cmd.CommandText = sql;
                 cmd.Connection = conn;
@@ -187,7 +190,12 @@ namespace Com.Common
             }
             catch(Exception ex)
             {
+                if (conn != null)
+                {
+                    conn.Dispose();
+                }
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), sql, ex.Message), "error");
+                throw;
             }
             return reader;
         }
@@ -253,6 +261,7 @@ namespace Com.Common
             catch(Exception ex)
             {
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), sql, ex.Message), "error");
+                throw;
             }
             return value;
         }
@@ -288,8 +297,9 @@ namespace Com.Common
             catch(Exception ex)
             {
                 Trace.Write(string.Format("执行【{0}】操作异常，原因：{1}", sql, ex.Message), "error");
+                throw;
             }
-            return (T)Convert.ChangeType(value, typeof(T));
+            return value == DBNull.Value ? default(T) : (T)Convert.ChangeType(value, typeof(T));
         }
         /// <summary>
         /// 执行sql语句事务
@@ -571,6 +581,7 @@ namespace Com.Common
             catch(Exception ex)
             {
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.Name, cmdText, ex.Message), "error");
+                throw;
             }
             return result;
         }
@@ -606,7 +617,7 @@ namespace Com.Common
                                     }
                                     else
                                     {
-                                        info.SetValue(entity, Convert.ChangeType(value, info.PropertyType), null);
+                                        info.SetValue(entity, Convert.ChangeType(value, Nullable.GetUnderlyingType(info.PropertyType) ?? info.PropertyType), null);
                                     }
                                 }
                                 else if (info.PropertyType == typeof(string))
@@ -616,8 +627,9 @@ namespace Com.Common
                             }
                         }
                     }
-                    catch
+                    catch(Exception ex)
                     {
+                        Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), reader.GetName(i), ex.Message), "error");
                         continue;
                     }
                 }
@@ -659,7 +671,7 @@ namespace Com.Common
                                     }
                                     else
                                     {
-                                        info.SetValue(model, Convert.ChangeType(value, info.PropertyType), null);
+                                        info.SetValue(model, Convert.ChangeType(value, Nullable.GetUnderlyingType(info.PropertyType) ?? info.PropertyType), null);
                                     }
                                 }
                                 else if (info.PropertyType == typeof(string))
@@ -667,8 +679,9 @@ namespace Com.Common
                                     info.SetValue(model, string.Empty, null);
                                 }
                             }
-                            catch
+                            catch(Exception ex)
                             {
+                                Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), info.Name, ex.Message), "error");
                                 continue;
                             }
                         }

@@ -98,6 +98,7 @@ namespace Com.Common
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.Write(string.Format("执行{0}出错,原因：{1}", MethodBase.GetCurrentMethod().DeclaringType.ToString(), ex.Message), "error");
+                dt = null;
             }
             return dt;
         }

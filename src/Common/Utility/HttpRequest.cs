@@ -91,10 +91,10 @@ namespace Com.Common
             {
                 return task.Result;
             }
-            catch
+            catch (Exception ex)
             {
-                Exception checkedException = task.Exception.InnerException.InnerException.InnerException;
-                throw new Exception(task.Exception.InnerException.InnerException.Message + "," + checkedException.Message);
+                Exception checkedException = ex.GetBaseException();
+                throw new Exception(ex.InnerException.Message + "," + checkedException.Message);
             }
         }
 

@@ -7,6 +7,7 @@ namespace Com.Common
     using System.Data.Common;
     using System.Linq;
     using System.Reflection;
+    using System.Runtime.CompilerServices;
     using System.Text;
     
     using System.Diagnostics;
@@ -18,6 +19,7 @@ namespace Com.Common
         /// 创建类
         /// </summary>
         /// <returns></returns>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static SqlHelper Create(string type = "")
         {
             SqlHelper helper = null;
@@ -164,9 +166,10 @@ namespace Com.Common
         public IDataReader ExecuteReader(string sql, params IDataParameter[] ps)
         {
             IDataReader reader = null;
+            IDbConnection conn = null;
             try
             {
-                IDbConnection conn = this.CreateConnection();
+                conn = this.CreateConnection();
                 IDbCommand cmd = conn.CreateCommand();
                 cmd.CommandText = sql;
                 cmd.Connection = conn;
@@ -184,7 +187,9 @@ namespace Com.Common
             }
             catch (Exception ex)
             {
+                if (conn != null) { conn.Dispose(); }
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), sql, ex.Message), "error");
+                throw;
             }
             return reader;
         }
@@ -242,6 +247,7 @@ namespace Com.Common
             catch (Exception ex)
             {
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), sql, ex.Message), "error");
+                throw;
             }
             return data;
         }
@@ -275,8 +281,9 @@ namespace Com.Common
             catch (Exception ex)
             {
                 Trace.Write(string.Format("执行【{0}】操作异常，原因：{1}", sql, ex.Message), "error");
+                throw;
             }
-            return (T)Convert.ChangeType(data, typeof(T));
+            return data == DBNull.Value ? default(T) : (T)Convert.ChangeType(data, typeof(T));
         }
 
         #endregion
@@ -546,6 +553,7 @@ namespace Com.Common
             catch (Exception ex)
             {
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.Name, cmdText, ex.Message), "error");
+                throw;
             }
             return dataSet;
         }
@@ -583,7 +591,7 @@ namespace Com.Common
                                     }
                                     else
                                     {
-                                        pif.SetValue(t, Convert.ChangeType(val, pif.PropertyType), null);
+                                        pif.SetValue(t, Convert.ChangeType(val, Nullable.GetUnderlyingType(pif.PropertyType) ?? pif.PropertyType), null);
                                     }
                                 }
                                 else
@@ -591,7 +599,7 @@ namespace Com.Common
                             }
                         }
                     }
-                    catch{ }
+                    catch (Exception ex) { Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), reader.GetName(i), ex.Message), "error"); }
                 }
             }
             catch (Exception ex)
@@ -631,13 +639,13 @@ namespace Com.Common
                                     }
                                     else
                                     {
-                                        pif.SetValue(t, Convert.ChangeType(val, pif.PropertyType), null);
+                                        pif.SetValue(t, Convert.ChangeType(val, Nullable.GetUnderlyingType(pif.PropertyType) ?? pif.PropertyType), null);
                                     }
                                 }
                                 else
                                   if (pif.PropertyType == typeof(string)) { pif.SetValue(t, string.Empty, null); }
                             }
-                            catch{}
+                            catch (Exception ex) { Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), pif.Name, ex.Message), "error"); }
                         }
                     }
                     list.Add(t);

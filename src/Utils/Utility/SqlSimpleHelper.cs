@@ -125,7 +125,9 @@ namespace Com.Common
             }
             catch (Exception ex)
             {
+                cmd.Parameters.Clear();
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), sql, ex.Message), "error");
+                throw;
             }
             return reader;
         }
@@ -181,7 +183,9 @@ namespace Com.Common
             }
             catch (Exception ex)
             {
+                cmd.Parameters.Clear();
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), sql, ex.Message), "error");
+                throw;
             }
             return data;
         }
@@ -213,9 +217,11 @@ namespace Com.Common
             }
             catch (Exception ex)
             {
+                cmd.Parameters.Clear();
                 Trace.Write(string.Format("执行【{0}】操作异常，原因：{1}", sql, ex.Message), "error");
+                throw;
             }
-            return (T)Convert.ChangeType(data, typeof(T));
+            return data == DBNull.Value ? default(T) : (T)Convert.ChangeType(data, typeof(T));
         }
        
         #endregion
@@ -308,8 +314,10 @@ namespace Com.Common
             }
             catch (Exception ex)
             {
+                cmd.Parameters.Clear();
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.Name, sqlstr.ToString(), ex.Message), "error");
                 sqlstr.Clear();
+                throw;
             }
             return result;
         }
@@ -331,6 +339,7 @@ namespace Com.Common
             }
             catch (Exception ex)
             {
+                cmd.Parameters.Clear();
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.Name, sql, ex.Message), "error");
             }
             return result;
@@ -363,7 +372,9 @@ namespace Com.Common
             }
             catch (Exception ex)
             {
+                cmd.Parameters.Clear();
                 Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.Name, cmdText, ex.Message), "error");
+                throw;
             }
             return dataSet;
         }
@@ -401,7 +412,7 @@ namespace Com.Common
                                     }
                                     else
                                     {
-                                        pif.SetValue(t, Convert.ChangeType(val, pif.PropertyType), null);
+                                        pif.SetValue(t, Convert.ChangeType(val, Nullable.GetUnderlyingType(pif.PropertyType) ?? pif.PropertyType), null);
                                     }
                                 }
                                 else
@@ -409,7 +420,7 @@ namespace Com.Common
                             }
                         }
                     }
-                    catch { }
+                    catch (Exception ex) { Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), reader.GetName(i), ex.Message), "error"); }
                 }
             }
             catch (Exception ex)

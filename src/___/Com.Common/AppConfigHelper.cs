@@ -57,6 +57,7 @@ namespace Com.Common
         [MethodImpl(MethodImplOptions.Synchronized)]
         public static bool SetValueByKey(string key, string strValue)
         {
+            bool result = false;
             try
             {
 
@@ -71,6 +72,7 @@ namespace Com.Common
                     if (node.Attributes["key"].Value.Equals(key))
                     {
                         node.Attributes["value"].Value = strValue;
+                        result = true;
                         break;
                     }
                 }
@@ -86,9 +88,10 @@ namespace Com.Common
             catch (Exception ex) 
             {
                 Trace.Write(ex.Message, "error");
+                result = false;
             }
 
-            return true;
+            return result;
         }
 
         #endregion

@@ -31,9 +31,9 @@ namespace Com.Common
         {
             long tick = DateTime.Now.Ticks;
             Random ran = new Random((int)(tick & 0xffffffffL) | (int)(tick >> 32));
-            int R = ran.Next(R_RandomParm.MinValue, R_RandomParm.MaxValue);
-            int G = ran.Next(G_RandomParm.MinValue, G_RandomParm.MaxValue);
-            int B = ran.Next(B_RandomParm.MinValue, B_RandomParm.MaxValue);
+            int R = ran.Next(R_RandomParm.MinValue, R_RandomParm.MaxValue + 1);
+            int G = ran.Next(G_RandomParm.MinValue, G_RandomParm.MaxValue + 1);
+            int B = ran.Next(B_RandomParm.MinValue, B_RandomParm.MaxValue + 1);
             return Color.FromArgb(R, G, B);
         }
 

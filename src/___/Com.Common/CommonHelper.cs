@@ -96,7 +96,7 @@ namespace Com.Common
                                     }
                                     else
                                     {
-                                        proInfo.SetValue(item, Convert.ChangeType(value, proInfo.PropertyType), null);
+                                        proInfo.SetValue(item, Convert.ChangeType(value, Nullable.GetUnderlyingType(proInfo.PropertyType) ?? proInfo.PropertyType), null);
                                     }
                                 }
                                 else if (proInfo.PropertyType == typeof(string))
@@ -104,8 +104,9 @@ namespace Com.Common
                                     proInfo.SetValue(item, string.Empty, null);
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodBase.GetCurrentMethod().DeclaringType.ToString(), proInfo.Name, ex.Message), "error");
                             }
                         }
                     }
@@ -141,11 +142,11 @@ namespace Com.Common
                 {
                     if (info.PropertyType == typeof(DateTime?))
                     {
-                        row[info.Name] = Convert.ToDateTime(info.GetValue(item, null));
+                        row[info.Name] = info.GetValue(item, null) ?? DBNull.Value;
                     }
                     else
                     {
-                        row[info.Name] = Convert.ChangeType(info.GetValue(item, null), info.PropertyType);
+                        row[info.Name] = info.GetValue(item, null) ?? DBNull.Value;
                     }
                 }
                 dt.Rows.Add(row);//最后把当前行添加到datatable中
@@ -156,9 +157,9 @@ namespace Com.Common
 
         public static DataTable JsonToDataTable(string strJson)
         {
-            strJson = strJson.Replace(",\"", "*\"").Replace("\":", "\"#").ToString();
+            strJson = strJson.Replace(",\"", "\u0001\"").Replace("\":", "\"\u0002").ToString();
             //取出表名  
-            Regex rg = new Regex(@"(?<={)[^:]+(?=:\[)", RegexOptions.IgnoreCase);
+            Regex rg = new Regex("(?<={\")[^\"]+(?=\"\u0002\\[)", RegexOptions.IgnoreCase);
             string strName = string.IsNullOrEmpty(rg.Match(strJson).Value) ? "table1" : rg.Match(strJson).Value;
             DataTable tb = null;
             //去除表名  
@@ -171,7 +172,7 @@ namespace Com.Common
             for (int i = 0; i < mc.Count; i++)
             {
                 string strRow = mc[i].Value;
-                string[] strRows = strRow.Split(new char[] { '*' });
+                string[] strRows = strRow.Split(new char[] { '\u0001' });
 
                 //创建表  
                 if (tb == null)
@@ -181,7 +182,7 @@ namespace Com.Common
                     foreach (string str in strRows)
                     {
                         DataColumn dc = new DataColumn();
-                        string[] strCell = str.Split(new char[] { '#' });
+                        string[] strCell = str.Split(new char[] { '\u0002' });
 
                         if (strCell[0].Substring(0, 1) == "\"")
                         {
@@ -201,7 +202,7 @@ namespace Com.Common
                 DataRow dr = tb.NewRow();
                 for (int r = 0; r < strRows.Length; r++)
                 {
-                    string rstring = strRows[r].Split(new char[] { '#' })[1].Trim().Replace("，", ",").Replace("：", ":").Replace("\"","");
+                    string rstring = strRows[r].Split(new char[] { '\u0002' })[1].Trim().Replace("，", ",").Replace("：", ":").Replace("\"","");
                     dr[r] = rstring.ToLower().Equals("null") ? "" : rstring;
                 }
                 tb.Rows.Add(dr);
@@ -256,6 +257,7 @@ namespace Com.Common
 
                     //转换图片为图标
                     icon = System.Drawing.Icon.FromHandle(bmp.GetHicon());
+                    image.Dispose();
                 }
             }
             catch (Exception ex)
@@ -283,7 +285,7 @@ namespace Com.Common
                     try
                     {
                         var sourceProp = sourceProps.Where(x => x.Name == prop.Name).First();
-                        prop.SetValue(result, Convert.ChangeType(sourceProp.GetValue(obj), prop.PropertyType));
+                        prop.SetValue(result, Convert.ChangeType(sourceProp.GetValue(obj), Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType));
                     }
                     catch (Exception ex)
                     {
@@ -361,7 +363,7 @@ namespace Com.Common
             {
                 if (prop.GetValue(t) != null)
                 {
-                    newBuilder.Append(string.Format("{0}={1}&", prop.Name, prop.GetValue(t)));
+                    newBuilder.Append(string.Format("{0}={1}&", prop.Name, Uri.EscapeDataString(prop.GetValue(t).ToString())));
                 }
             }
             if (newBuilder.Length > 0)

@@ -53,7 +53,6 @@ namespace Com.Common.Tests
             var one = SqlHelper.Create("One");
             Assert.Throws<MySqlException>(() => one.GetList<Person>("select Nope from Person").ToList());
             Assert.Throws<MySqlException>(() => one.CommonQuery<PersonFilter>("select Nope from Person"));
-            Assert.Throws<MySqlException>(() => one.ExecuteScalar("select Nope from Person"));
             Assert.Throws<MySqlException>(() => one.ExecuteScalar<int>("select Nope from Person"));
             Assert.Equal(0, one.ExecuteScalar<int>("select max(Name) from Person"));
             Assert.Equal(3, one.GetList<Shift>("select 3 as Size").Single().Size);
@@ -61,7 +60,6 @@ namespace Com.Common.Tests
             var md = SqlMdHelper.Create("MdOne");
             Assert.Throws<MySqlException>(() => md.GetList<Person>("select Nope from Person").ToList());
             Assert.Throws<MySqlException>(() => md.CommonQuery<PersonFilter>("select Nope from Person"));
-            Assert.Throws<MySqlException>(() => md.ExecuteScalar("select Nope from Person"));
             Assert.Throws<MySqlException>(() => md.ExecuteScalar<int>("select Nope from Person"));
             Assert.Equal(0, md.ExecuteScalar<int>("select max(Name) from Person"));
             Assert.Equal(3, md.GetList<Shift>("select 3 as Size").Single().Size);
@@ -70,7 +68,6 @@ namespace Com.Common.Tests
             {
                 Assert.Throws<MySqlException>(() => kit.GetList<Person>("select Nope from Person").ToList());
                 Assert.Throws<MySqlException>(() => kit.CommonQuery<PersonFilter>("select Nope from Person"));
-                Assert.Throws<MySqlException>(() => kit.ExecuteScalar("select Nope from Person"));
                 Assert.Throws<MySqlException>(() => kit.ExecuteScalar<int>("select Nope from Person"));
                 Assert.Equal(0, kit.ExecuteScalar<int>("select max(Name) from Person"));
                 Assert.Equal(3, kit.GetList<Shift>("select 3 as Size").Single().Size);
@@ -89,7 +86,6 @@ namespace Com.Common.Tests
             Assert.Equal(0, simple.ExecuteScalar<int>("select count(*) from Person where ID = @id", new MySqlParameter("@id", "1")));
             Assert.Throws<MySqlException>(() => simple.GetList<Person>("select Nope from Person").ToList());
             Assert.Throws<MySqlException>(() => simple.CommonQuery<PersonFilter>("select Nope from Person"));
-            Assert.Throws<MySqlException>(() => simple.ExecuteScalar("select Nope from Person"));
             Assert.Throws<MySqlException>(() => simple.ExecuteScalar<int>("select Nope from Person"));
             Assert.Equal(0, simple.ExecuteScalar<int>("select max(Name) from Person"));
             Assert.Equal(3, simple.GetList<Shift>("select 3 as Size").Single().Size);

@@ -12,7 +12,7 @@ namespace Com.Common
         /// <summary>
         /// IoC容器
         /// </summary>
-        private static IContainer _cantainer ;
+        private static IContainer _container ;
 
         /// <summary>
         /// 注册xml文件
@@ -27,7 +27,7 @@ namespace Com.Common
             var builder = new ContainerBuilder();
 
             builder.RegisterModule(module);
-            _cantainer = builder.Build();
+            _container = builder.Build();
         }
 
         /// <summary>
@@ -37,26 +37,26 @@ namespace Com.Common
         /// <returns></returns>
         public static TService Create<TService>()
         {
-            if(_cantainer==null)
+            if(_container==null)
             {
                 var runModel = AppConfigHelper.GetValueByKey("sysrunmodel");
-                string testconfigFilePath = string.Empty;
+                string configFilePath = string.Empty;
                 if(runModel== "测试")
                 {
-                    testconfigFilePath = AppConfigHelper.GetValueByKey("autoafctestconfig");
+                    configFilePath = AppConfigHelper.GetValueByKey("autoafctestconfig");
                 }
                 else if (runModel == "开发")
                 {
-                    testconfigFilePath = AppConfigHelper.GetValueByKey("autoafcdevconfig");
+                    configFilePath = AppConfigHelper.GetValueByKey("autoafcdevconfig");
                 }
                 else
                 {
-                    testconfigFilePath = AppConfigHelper.GetValueByKey("autoafcconfig");
+                    configFilePath = AppConfigHelper.GetValueByKey("autoafcconfig");
                 }
-                Register(testconfigFilePath);
+                Register(configFilePath);
 
             }
-            var service = _cantainer.Resolve<TService>();
+            var service = _container.Resolve<TService>();
             return service;
         }
 
@@ -67,26 +67,26 @@ namespace Com.Common
         /// <returns></returns>
         public static TService Create<TService>(string serviceName)
         {
-            if (_cantainer == null)
+            if (_container == null)
             {
                 var runModel = AppConfigHelper.GetValueByKey("sysrunmodel");
-                string testconfigFilePath = string.Empty;
+                string configFilePath = string.Empty;
                 if (runModel == "测试")
                 {
-                    testconfigFilePath = AppConfigHelper.GetValueByKey("autoafctestconfig");
+                    configFilePath = AppConfigHelper.GetValueByKey("autoafctestconfig");
                 }
                 else if (runModel == "开发")
                 {
-                    testconfigFilePath = AppConfigHelper.GetValueByKey("autoafcdevconfig");
+                    configFilePath = AppConfigHelper.GetValueByKey("autoafcdevconfig");
                 }
                 else
                 {
-                    testconfigFilePath = AppConfigHelper.GetValueByKey("autoafcconfig");
+                    configFilePath = AppConfigHelper.GetValueByKey("autoafcconfig");
                 }
-                Register(testconfigFilePath);
+                Register(configFilePath);
 
             }
-            var service = _cantainer.ResolveKeyed<TService>(serviceName);
+            var service = _container.ResolveKeyed<TService>(serviceName);
             return service;
         }
     }

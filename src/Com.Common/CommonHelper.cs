@@ -47,18 +47,18 @@ namespace Com.Common
             return number;
         }
 
-        public static TIntance CreateSingleInstance<TIntance>()
-            where TIntance : class, new()
+        public static TInstance CreateSingleInstance<TInstance>()
+            where TInstance : class, new()
         {
-            TIntance result = default(TIntance);
-            Type type = typeof(TIntance);
+            TInstance result = default(TInstance);
+            Type type = typeof(TInstance);
             if (_instances.Keys.Contains(type))
             {
-                result = _instances[type] as TIntance;
+                result = _instances[type] as TInstance;
             }
             else
             {
-                result = new TIntance();
+                result = new TInstance();
                 _instances.Add(type, result);
             }
             return result;

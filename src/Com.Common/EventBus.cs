@@ -75,17 +75,17 @@ namespace Com.Common
                     {
                         if (eventHandlers.ContainsKey(interFaceType))
                         {
-                            List<object> evenHandlers = eventHandlers[interFaceType];
-                            if (evenHandlers == null)
+                            List<object> handlers = eventHandlers[interFaceType];
+                            if (handlers == null)
                             {
-                                evenHandlers = new List<object>();
-                                evenHandlers.Add(eventHandler);
+                                handlers = new List<object>();
+                                handlers.Add(eventHandler);
                             }
                             else
                             {
-                                if (!evenHandlers.Exists(x => eventHandlerEquals(x, eventHandler)))
+                                if (!handlers.Exists(x => eventHandlerEquals(x, eventHandler)))
                                 {
-                                    evenHandlers.Add(eventHandler);
+                                    handlers.Add(eventHandler);
                                 }
                             }
                         }
@@ -118,17 +118,17 @@ namespace Com.Common
 
                 if (eventHandlers.ContainsKey(eventType))
                 {
-                    List<object> evenHandlers = eventHandlers[eventType];
-                    if (evenHandlers == null)
+                    List<object> handlers = eventHandlers[eventType];
+                    if (handlers == null)
                     {
-                        evenHandlers = new List<object>();
-                        evenHandlers.Add(eventHandler);
+                        handlers = new List<object>();
+                        handlers.Add(eventHandler);
                     }
                     else
                     {
-                        if (!evenHandlers.Exists(x => eventHandlerEquals(x, eventHandler)))
+                        if (!handlers.Exists(x => eventHandlerEquals(x, eventHandler)))
                         {
-                            evenHandlers.Add(eventHandler);
+                            handlers.Add(eventHandler);
                         }
                     }
                 }

@@ -27,7 +27,7 @@ namespace Com.Common
             {
                 frm = new FormInfo
                 {
-                    From = form,
+                    Form = form,
                     Title = title,
                     IsShow = false
                 };
@@ -38,17 +38,17 @@ namespace Com.Common
                 //保留5个窗体
                 if (formlist.Count> 5)
                 {
-                    formlist.ElementAt(0).From.Close();
+                    formlist.ElementAt(0).Form.Close();
                 }
             }
             if(!frm.IsShow)
             {
-                frm.From.Show();
+                frm.Form.Show();
                 frm.IsShow = true;
             }
-            frm.From.WindowState = form.WindowState;
-            frm.From.Activate();
-            return frm.From;
+            frm.Form.WindowState = form.WindowState;
+            frm.Form.Activate();
+            return frm.Form;
            
         }
 
@@ -58,9 +58,9 @@ namespace Com.Common
             while (formlist.Count() > 0)
             {
                 var form = formlist.FirstOrDefault();
-                if (form.From != null)
+                if (form.Form != null)
                 {
-                    form.From.Close();
+                    form.Form.Close();
                 }
                 formlist.Remove(form);
             }
@@ -69,9 +69,9 @@ namespace Com.Common
         private static void Form_FormClosed(object sender, FormClosedEventArgs e)
         {
             var form = sender as Form;
-            if (formlist.Where(x => x.From == form).Any())
+            if (formlist.Where(x => x.Form == form).Any())
             {
-                var frm = formlist.FirstOrDefault(x => x.From == form);
+                var frm = formlist.FirstOrDefault(x => x.Form == form);
                 formlist.Remove(frm);
             }
         }
@@ -84,7 +84,7 @@ namespace Com.Common
     /// </summary>
     class FormInfo
     {
-        public Form From { get; set; }
+        public Form Form { get; set; }
         public string Title { get; set; }
         public bool IsShow { get; set; }
     }

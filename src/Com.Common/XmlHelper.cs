@@ -125,10 +125,10 @@ namespace Com.Common
         /// <summary>
         /// XML文件转为序列化对象
         /// </summary>
-        public static List<TDevice> GetXmlInfos<TDevice>(string filePath) where TDevice : class, new()
+        public static List<TEntity> GetXmlInfos<TEntity>(string filePath) where TEntity : class, new()
         {
-            string tableName = typeof(TDevice).Name;
-            return GetXmlInfo<TDevice>(filePath, tableName);
+            string tableName = typeof(TEntity).Name;
+            return GetXmlInfo<TEntity>(filePath, tableName);
 
         }
 

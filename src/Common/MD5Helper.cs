@@ -33,9 +33,9 @@ namespace Com.Common
 			_des.IV = IV_64;
 			MemoryStream ms = new MemoryStream(inputByteArray, 0, inputByteArray.Length);
 			ICryptoTransform ict = _des.CreateDecryptor();
-		CryptoStream	cst1 = new CryptoStream(ms, ict, CryptoStreamMode.Read);
-		StreamReader	cst = new StreamReader(cst1, Encoding.Default);
-            return cst.ReadToEnd();
+			CryptoStream cs = new CryptoStream(ms, ict, CryptoStreamMode.Read);
+			StreamReader reader = new StreamReader(cs, Encoding.Default);
+            return reader.ReadToEnd();
        }
 		
 	}

@@ -40,7 +40,7 @@ namespace Com.Common
         }
         public SqlToolkit(string Type)
         {
-            SetConnetinString(Type);
+            SetConnectionString(Type);
             //根据数据库连接类型初始化相应的连接
             conn = CreateConnection();
             //打开数据库连接
@@ -368,7 +368,7 @@ namespace Com.Common
             conn.Close();
         }
 
-        private void SetConnetinString(string Type="")
+        private void SetConnectionString(string Type="")
         {
             if (!string.IsNullOrEmpty(Type))
             {
@@ -547,8 +547,8 @@ namespace Com.Common
                 }
                 if (conn.State != ConnectionState.Open)
                     conn.Open();
-                var t1 = conn.BeginTransaction();
-                dbCommand.Transaction = t1;
+                var trans = conn.BeginTransaction();
+                dbCommand.Transaction = trans;
                 try
                 {
                     foreach (var sql in cmdTexts)
@@ -558,12 +558,12 @@ namespace Com.Common
                         dbCommand.CommandText = sql;
                         dbCommand.ExecuteNonQuery();
                     }
-                    t1.Commit();
+                    trans.Commit();
                     result = true;
                 }
                 catch (Exception ex)
                 {
-                    t1.Rollback();
+                    trans.Rollback();
                     System.Diagnostics.Trace.Write(string.Format("执行{0}方法异常【{1}】原因：{2}", MethodBase.GetCurrentMethod().DeclaringType.Name, sb.ToString(), ex.Message), "error");
                     sb.Clear();
                 }

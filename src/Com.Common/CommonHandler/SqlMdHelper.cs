@@ -58,7 +58,7 @@ namespace Com.Common
         /// </summary>
         private SqlMdHelper(string Type)
         {
-            SetConnetinString(Type);
+            SetConnectionString(Type);
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
@@ -349,7 +349,7 @@ namespace Com.Common
         /// <summary>
         /// 从配置文件加载链接串
         /// </summary>
-        private void SetConnetinString(string Type = "")
+        private void SetConnectionString(string Type = "")
         {
             string connstr = "";
             string dataBasetype = "";

@@ -64,7 +64,7 @@ namespace Com.Common
         string dataBaseType;
         private SqlHelper(string Type)
         {
-            this.SetConnetinString(Type);
+            this.SetConnectionString(Type);
         }
         #endregion
         #region 公共方法
@@ -353,7 +353,7 @@ namespace Com.Common
         #endregion
 
         #region 私有方法
-        private void SetConnetinString(string Type = "")
+        private void SetConnectionString(string Type = "")
         {
             if (!string.IsNullOrEmpty(Type))
             {

@@ -28,7 +28,7 @@ namespace Com.Common
         #region 构造函数
         public SqlSimpleHelper(string Type)
         {
-            this.SetConnetinString(Type);
+            this.SetConnectionString(Type);
         }
         #endregion
 
@@ -240,7 +240,7 @@ namespace Com.Common
         #endregion
 
         #region 私有方法
-        private void SetConnetinString(string Type = "")
+        private void SetConnectionString(string Type = "")
         {
             if (!string.IsNullOrEmpty(Type))
             {

@@ -56,8 +56,7 @@ namespace Com.Common
                 Register(configFilePath);
 
             }
-            var service = _container.Resolve<TService>();
-            return service;
+            return _container.Resolve<TService>();
         }
 
         /// <summary>
@@ -86,8 +85,7 @@ namespace Com.Common
                 Register(configFilePath);
 
             }
-            var service = _container.ResolveKeyed<TService>(serviceName);
-            return service;
+            return _container.ResolveKeyed<TService>(serviceName);
         }
     }
 }

@@ -129,7 +129,6 @@ namespace Com.Common
         public static DataTable ListToTable<T>(List<T> list) where T : class
         {
             DataTable dt = new DataTable();
-            dt.Clear();
             foreach (var pro in typeof(T).GetProperties())//获取T对象上的所有属性
             {
                 dt.Columns.Add(pro.Name);//把所有属性的名称添加到datatable的头信息中
@@ -140,14 +139,7 @@ namespace Com.Common
                 //把当前行的每一个属性的值赋值给datatable的相应行的相应列
                 foreach (var info in item.GetType().GetProperties())
                 {
-                    if (info.PropertyType == typeof(DateTime?))
-                    {
-                        row[info.Name] = info.GetValue(item, null) ?? DBNull.Value;
-                    }
-                    else
-                    {
-                        row[info.Name] = info.GetValue(item, null) ?? DBNull.Value;
-                    }
+                    row[info.Name] = info.GetValue(item, null) ?? DBNull.Value;
                 }
                 dt.Rows.Add(row);//最后把当前行添加到datatable中
             }
@@ -157,7 +149,7 @@ namespace Com.Common
 
         public static DataTable JsonToDataTable(string strJson)
         {
-            strJson = strJson.Replace(",\"", "\u0001\"").Replace("\":", "\"\u0002").ToString();
+            strJson = strJson.Replace(",\"", "\u0001\"").Replace("\":", "\"\u0002");
             //取出表名  
             Regex rg = new Regex("(?<={\")[^\"]+(?=\"\u0002\\[)", RegexOptions.IgnoreCase);
             string strName = string.IsNullOrEmpty(rg.Match(strJson).Value) ? "table1" : rg.Match(strJson).Value;
@@ -186,8 +178,7 @@ namespace Com.Common
 
                         if (strCell[0].Substring(0, 1) == "\"")
                         {
-                            int a = strCell[0].Length;
-                            dc.ColumnName = strCell[0].Substring(1, a - 2);
+                            dc.ColumnName = strCell[0].Substring(1, strCell[0].Length - 2);
                         }
                         else
                         {
@@ -388,11 +379,9 @@ namespace Com.Common
         public static void ToExcel<T>(List<T> source, string SavePath, List<string> colHeaders = null)
         where T : class
         {
-            IWorkbook xssfworkbook = null;
-            xssfworkbook = new XSSFWorkbook();
+            IWorkbook xssfworkbook = new XSSFWorkbook();
             ISheet sheet = xssfworkbook.CreateSheet();
-            IRow row;
-            row = sheet.CreateRow(0);
+            sheet.CreateRow(0);
             int index = 0;
             if (colHeaders != null && colHeaders.Count > 0)
             {

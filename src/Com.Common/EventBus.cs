@@ -98,7 +98,6 @@ namespace Com.Common
             }
             catch (Exception ex)
             {
-               string.Format("执行{0}方法异常，原因：{1}", MethodBase.GetCurrentMethod().DeclaringType.ToString(), ex.Message);
                 Trace.Write(ex.Message, "error");
             }
 
@@ -144,7 +143,7 @@ namespace Com.Common
         /// </summary>
         /// <typeparam name="TEvent"></typeparam>
         /// <param name="evnt"></param>
-        public void Publish<TEvent>(TEvent @evnt) where TEvent : class, IEvent
+        public void Publish<TEvent>(TEvent evnt) where TEvent : class, IEvent
         {
             if (evnt == null)
             {

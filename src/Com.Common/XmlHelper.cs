@@ -272,7 +272,6 @@ namespace Com.Common
         private static Dictionary<string, string> GetKeyValues<T>(T entity, params string[] proNames) where T : class, new()
         {
             var dict = new Dictionary<string, string>();
-            dict.Clear();
 
             if (proNames != null && proNames.Count() > 0)
             {

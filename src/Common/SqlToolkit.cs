@@ -6,7 +6,6 @@ using System.Data.OleDb;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using Autofac;
 namespace Com.Common
 {
 	public class SqlToolkit:IDisposable
@@ -670,7 +669,6 @@ namespace Com.Common
             }
             catch (Exception ex)
             {
-                string msg = string.Format("执行{0}方法异常，原因：{1}", MethodBase.GetCurrentMethod().DeclaringType.ToString(), ex.Message);
                 System.Diagnostics.Trace.Write(ex.Message, "error");
             }
 

@@ -1,5 +1,3 @@
-using System.Net.Http;
-
 namespace Com.Common
 {
     public enum RequestMethodEm

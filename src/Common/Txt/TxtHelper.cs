@@ -62,7 +62,7 @@ namespace Com.Common
             return result;
         }
 
-        public static DataTable TxtConvertTable(string fileName, char fieldsTerminated = (char)',')
+        public static DataTable TxtConvertTable(string fileName, char fieldsTerminated = ',')
         {
             DataTable dt = null;
             try

@@ -55,7 +55,7 @@ namespace Com.Common
                 string jsonValue = "";
                 if (data != null)
                 {
-                    jsonValue = Newtonsoft.Json.JsonConvert.SerializeObject(data);
+                    jsonValue = JsonConvert.SerializeObject(data);
                 }
                 
                 using (HttpClient client = new HttpClient())

@@ -604,7 +604,6 @@ namespace Com.Common
             }
             catch (Exception ex)
             {
-                string.Format("执行{0}方法异常，原因：{1}", MethodInfo.GetCurrentMethod().DeclaringType.ToString(), ex.Message);
                 Trace.Write(ex.Message, "error");
             }
             return t;

@@ -49,10 +49,6 @@ namespace Com.Common
 
         }
 
-
-
-
-
         /// <summary>
         /// 向文档修改数据
         /// </summary>
@@ -69,12 +65,6 @@ namespace Com.Common
             UpdateXml(fileName, tableName, ID, dict);
         }
 
-
-
-
-
-
-
         public static void UpdateXml(string fileName, string tableName, string ID, Dictionary<string, string> keyValues)
         {
 
@@ -90,15 +80,8 @@ namespace Com.Common
             }
         }
 
-
-
-
-
-
         public static List<Entity> GetXmlBusInfos<Entity>(string filePath) where Entity:class,new()
         {
-
-
 
             var results = new List<Entity>(); 
             //读取流程
@@ -117,11 +100,6 @@ namespace Com.Common
 
         }
 
-
-
-
-
-
         /// <summary>
         /// XML文件转为序列化对象
         /// </summary>
@@ -131,9 +109,6 @@ namespace Com.Common
             return GetXmlInfo<TEntity>(filePath, tableName);
 
         }
-
-
-
 
         private static List<T> GetXmlInfo<T>(string fileName, string tableName) where T : class, new()
         {
@@ -267,8 +242,6 @@ namespace Com.Common
             excute.GetType().GetMethod(methodName, flag).Invoke(excute, objs);
         }
 
-
-
         private static Dictionary<string, string> GetKeyValues<T>(T entity, params string[] proNames) where T : class, new()
         {
             var dict = new Dictionary<string, string>();
@@ -295,8 +268,6 @@ namespace Com.Common
 
         #endregion
     }
-
-
 
     public class ConfigBusInfo
     {

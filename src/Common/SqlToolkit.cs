@@ -127,8 +127,6 @@ namespace Com.Common
 
         #endregion
 
-
-
         /// <summary>
         /// 根据帅选条件去查询
         /// </summary>
@@ -293,8 +291,6 @@ namespace Com.Common
             return result == DBNull.Value ? default(T) : (T)Convert.ChangeType(result, typeof(T));
         }
 
-
-
         #endregion
         #region 事务处理
         /// <summary>
@@ -380,9 +376,6 @@ namespace Com.Common
                 this.dataBaseType = System.Configuration.ConfigurationManager.ConnectionStrings["DataBaseType"].ConnectionString;
             }
         }
-
-
-       
 
         /// <summary>
         /// 创建数据库连接

@@ -15,9 +15,6 @@ namespace Com.Common
             _baseUrl = baseUrl;
         }
 
-
-
-
         public static ResponseResult<T> Get<T>(string url)
         {
             try

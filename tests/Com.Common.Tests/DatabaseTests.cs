@@ -9,7 +9,9 @@ namespace Com.Common.Tests
 {
     /// <summary>
     /// SqlHelper, SqlMdHelper, SqlToolkit and SqlSimpleHelper against the MariaDB that test.sh starts ("mysql").
+    /// In the "Trace" collection with LogHelperTests, since both add a listener to Trace.Listeners.
     /// </summary>
+    [Collection("Trace")]
     public class DatabaseTests
     {
         private const string Count = "select count(*) from Person";

@@ -8,6 +8,10 @@ using Xunit;
 
 namespace Com.Common.Tests
 {
+    /// <summary>
+    /// In the "Trace" collection with DatabaseTests, which adds its own listener to Trace.Listeners: the two never run at the same time.
+    /// </summary>
+    [Collection("Trace")]
     public class LogHelperTests
     {
         [Fact]
